@@ -39,10 +39,11 @@ namespace UnityEngine
         /// </summary>
         public static float Angle(Vector3 From, Vector3 To)
         {
-            float Lengths = (float) Math.Sqrt(From.sqrMagnitude * To.sqrMagnitude);
-            if (Lengths < 1e-15f)
+            double Lengths = Math.Sqrt((double) From.sqrMagnitude * To.sqrMagnitude);
+            if (Lengths < 1e-15)
                 return 0f;
-            return (float) Math.Acos(Mathf.Clamp(Dot(From, To) / Lengths, -1f, 1f)) * Mathf.Rad2Deg;
+            double Cosine = ((double) From.x * To.x + (double) From.y * To.y + (double) From.z * To.z) / Lengths;
+            return (float) (Math.Acos(Math.Max(-1.0, Math.Min(1.0, Cosine))) * 180.0 / Math.PI);
         }
 
         public override string ToString() => string.Format("({0:F2}, {1:F2}, {2:F2})", x, y, z);
