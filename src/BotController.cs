@@ -283,7 +283,7 @@ public class BotController : MonoBehaviour
 		// Widens the horizontal test by the angle the target radius covers at that distance, so a
 		// target partly inside the cone counts as seen.
 		float AnglePrecision = Mathf.Atan2(TargetRadius, GroundDeltaPosition.magnitude) * Mathf.Rad2Deg;
-		float HorizontalAngle = Mathf.Acos(Vector3.Dot(GroundDeltaPosition.normalized, transform.forward)) * Mathf.Rad2Deg - AnglePrecision;
+		float HorizontalAngle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(GroundDeltaPosition.normalized, transform.forward), -1f, 1f)) * Mathf.Rad2Deg - AnglePrecision;
 		if (HorizontalAngle > m_Provider.HorizontalAngle * .5f)
 			return false;
 
