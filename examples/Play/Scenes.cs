@@ -62,11 +62,11 @@ public static class Scenes
 		Root.AddComponent<PlayerController>()._DefaultPlayerCharacterPrefab = Assets.DefaultPlayerCharacterPrefab;
 
 		var Camera = NewRoot("Main Camera");
-		var CameraMan = Camera.AddComponent<CameraController>();
-		CameraMan._MinimumDistance = 2f;
-		CameraMan._MaximumDistance = 6f;
-		CameraMan._ElevationAngleAtMinimumDistance = 10f;
-		CameraMan._ElevationAngleAtMaximumDistance = 40f;
+		var Follower = Camera.AddComponent<CameraController>();
+		Follower._MinimumDistance = 2f;
+		Follower._MaximumDistance = 6f;
+		Follower._ElevationAngleAtMinimumDistance = 10f;
+		Follower._ElevationAngleAtMaximumDistance = 40f;
 
 		var Hud = NewRoot("HUD");
 		var UI = Hud.AddComponent<PlayerUIController>();
