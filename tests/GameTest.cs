@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
-	private readonly float m_DoNothingChance = Assets.BotParameters?._DoNothingChance ?? 0f;
+	private readonly float m_DoNothingChance;
 
 	protected GameTest()
 	{
@@ -24,6 +24,7 @@ public abstract class GameTest : IDisposable
 		Input.SetAxis("Turn Left/Right", 0f);
 		UnityEngine.Object.Destroy(Global.Instance.gameObject);
 		Host.Start();
+		m_DoNothingChance = Assets.BotParameters._DoNothingChance;
 	}
 
 	public void Dispose()

@@ -65,7 +65,7 @@ public class GameplayTests : GameTest
 		Assert.Equal(4f, Offset.magnitude, .001f);
 		Assert.Equal(4f * Mathf.Sin(25f * Mathf.Deg2Rad), Offset.y, .001f);
 		Assert.True(Vector3.Dot(Offset, Player.transform.forward) < 0f);
-		Assert.True(Vector3.Angle(Camera.forward, -Offset) < .1f);
+		Assert.True(Vector3.Angle(Camera.forward, Target.position - Camera.position) < .1f);
 	}
 
 	[Fact]

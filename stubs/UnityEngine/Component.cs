@@ -92,11 +92,6 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * new Vector3(0f, 0f, 1f);
 
-        public void SetParent(Transform Parent)
-        {
-            SetParent(Parent, true);
-        }
-
         public void SetParent(Transform Parent, bool WorldPositionStays)
         {
             Vector3 Position = position;

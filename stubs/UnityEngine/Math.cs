@@ -25,7 +25,6 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 A, Vector3 B) => new Vector3(A.x + B.x, A.y + B.y, A.z + B.z);
         public static Vector3 operator -(Vector3 A, Vector3 B) => new Vector3(A.x - B.x, A.y - B.y, A.z - B.z);
-        public static Vector3 operator -(Vector3 A) => new Vector3(-A.x, -A.y, -A.z);
         public static Vector3 operator *(Vector3 A, float D) => new Vector3(A.x * D, A.y * D, A.z * D);
         public static Vector3 operator *(float D, Vector3 A) => A * D;
         public static Vector3 operator /(Vector3 A, float D) => new Vector3(A.x / D, A.y / D, A.z / D);
@@ -93,6 +92,8 @@ namespace UnityEngine
 
         private static float Normalize(float Degrees) => Degrees < 0f ? Degrees + 360f : Degrees;
 
+        private static float Root(float Value) => (float) Math.Sqrt(Value);
+
         public static Quaternion Inverse(Quaternion Rotation) => new Quaternion(-Rotation.x, -Rotation.y, -Rotation.z, Rotation.w);
 
         public static Quaternion LookRotation(Vector3 Forward, Vector3 Upwards)
@@ -105,20 +106,20 @@ namespace UnityEngine
             float Trace = X.x + Y.y + Z.z;
             if (Trace > 0f)
             {
-                float S = Mathf.Sqrt(Trace + 1f) * 2f;
+                float S = Root(Trace + 1f) * 2f;
                 return new Quaternion((Y.z - Z.y) / S, (Z.x - X.z) / S, (X.y - Y.x) / S, S / 4f);
             }
             if (X.x > Y.y && X.x > Z.z)
             {
-                float S = Mathf.Sqrt(1f + X.x - Y.y - Z.z) * 2f;
+                float S = Root(1f + X.x - Y.y - Z.z) * 2f;
                 return new Quaternion(S / 4f, (Y.x + X.y) / S, (Z.x + X.z) / S, (Y.z - Z.y) / S);
             }
             if (Y.y > Z.z)
             {
-                float S = Mathf.Sqrt(1f + Y.y - X.x - Z.z) * 2f;
+                float S = Root(1f + Y.y - X.x - Z.z) * 2f;
                 return new Quaternion((Y.x + X.y) / S, S / 4f, (Z.y + Y.z) / S, (Z.x - X.z) / S);
             }
-            float T = Mathf.Sqrt(1f + Z.z - X.x - Y.y) * 2f;
+            float T = Root(1f + Z.z - X.x - Y.y) * 2f;
             return new Quaternion((Z.x + X.z) / T, (Z.y + Y.z) / T, T / 4f, (X.y - Y.x) / T);
         }
 
@@ -166,7 +167,6 @@ namespace UnityEngine
 
         public static float Abs(float Value) => Math.Abs(Value);
         public static float Sign(float Value) => Value >= 0f ? 1f : -1f;
-        public static float Sqrt(float Value) => (float) Math.Sqrt(Value);
         public static float Sin(float Radians) => (float) Math.Sin(Radians);
         public static float Cos(float Radians) => (float) Math.Cos(Radians);
         public static float Acos(float Value) => (float) Math.Acos(Value);
