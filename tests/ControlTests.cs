@@ -5,8 +5,6 @@ using Xunit;
 
 public class ControlTests : GameTest
 {
-	private static MapAreaParameters NewPair() => NewLevel(2, new Vector3(0f, 0f, 20f), new Vector3(0f, 0f, -20f));
-
 	private static Color PanelColor(string Name) => Find<Image>(Name).color;
 
 	[Fact]

@@ -67,6 +67,11 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// Two bots 40 m apart, out of each other's sight.
+	/// </summary>
+	protected static MapAreaParameters NewPair() => NewLevel(2, new Vector3(0f, 0f, 20f), new Vector3(0f, 0f, -20f));
+
+	/// <summary>
 	/// Opens Gameplay on that level and runs until the player and the bots are up.
 	/// </summary>
 	protected static void Play(MapAreaParameters Level, bool AreBotsIdle = false)

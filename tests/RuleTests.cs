@@ -56,7 +56,7 @@ public class RuleTests : GameTest
 	[Fact]
 	public void BotsSeeWithinTheirDistanceAndAnglesWidenedByTheTargetRadius()
 	{
-		Play(NewLevel(2, new Vector3(0f, 0f, 20f), new Vector3(0f, 0f, -20f)), true);
+		Play(NewPair(), true);
 		BotController Near = Bots[0], Far = Bots[1];
 		// The target is the centre of the player's capsule, 1 m up, with a 0.5 m radius.
 		Vector3 InView(BotController Bot, float Angle, float Distance, float Height = 0f)
@@ -82,7 +82,7 @@ public class RuleTests : GameTest
 	[Fact]
 	public void SkillsApplyBySelfPlayerAndBotCases()
 	{
-		Play(NewLevel(2, new Vector3(0f, 0f, 20f), new Vector3(0f, 0f, -20f)));
+		Play(NewPair());
 		EntityController A = Bots[0].Entity, B = Bots[1].Entity;
 		Skill Gun = Assets.EnergyGun;
 		Skill NewSkill(Skill.TargetType Types) => new Skill { _TargetTypes = Types };
