@@ -140,9 +140,9 @@ public class AnyCharacterController : MonoBehaviour
     {
         CompletedTask = false;
 
-        // The probe state asks for full turn at zero forward throttle; a zero speed would make the
-        // later division by RequiredDegreesPerFrame undefined.
-        float AngularSpeed = MotionValuesProvider.GetAngularSpeed(new MotionState(0f, 1f));
+        // The probe state asks for full turn at zero forward throttle; a zero speed, or no provider,
+        // would make the later division by RequiredDegreesPerFrame undefined.
+        float AngularSpeed = MotionValuesProvider == null ? 0f : MotionValuesProvider.GetAngularSpeed(new MotionState(0f, 1f));
         if (AngularSpeed == 0f)
             return false;
 
@@ -150,11 +150,10 @@ public class AnyCharacterController : MonoBehaviour
         // Flattening to the horizontal plane keeps the turn about the up axis only, matching the
         // rotation applied in Update.
         TargetPositionWithoutY.y = 0f;
+        // The opposite direction is the one pointing away from the target.
+        if (OppositeDirection) TargetPositionWithoutY = -TargetPositionWithoutY;
 
         float AngleRelativeToFacingDirection = Vector3.Angle(transform.forward, TargetPositionWithoutY);
-        // Vector3.Angle returns [0, 180], so the opposite direction yields [180, 360], which the
-        // throttle clamp caps at full turn anyway.
-        if (OppositeDirection) AngleRelativeToFacingDirection += 180f;
 
         // The sign of the cross product's y gives the side: positive turns clockwise seen from
         // above.
@@ -201,7 +200,7 @@ public class AnyCharacterController : MonoBehaviour
 
         // A throttle of 2 gives the maximum supported forward speed, the largest distance one
         // frame can cover.
-        float MaximumSpeed = MotionValuesProvider.GetForwardSpeed(new MotionState(2f, 0f));
+        float MaximumSpeed = MotionValuesProvider == null ? 0f : MotionValuesProvider.GetForwardSpeed(new MotionState(2f, 0f));
         if (MaximumSpeed == 0f)
             return false;
 

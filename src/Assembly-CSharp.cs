@@ -601,10 +601,11 @@ public class MapAreaParameters : ScriptableObject
 		    // drawn; with MinimumCount 2 and MaximumCount 4 the count is 2, 3 or 4.
 		    for (var JCpt = UnityEngine.Random.Range(BotSpawningInfo.MinimumCount, BotSpawningInfo.MaximumCount + 1); JCpt > 0; JCpt--)
 		    {
-			    // A cell whose locations are all taken is dropped for good; the counter is not
-			    // decremented, so the same bot is retried on the next cell.
+			    // A cell whose locations are all taken is dropped for good; the counter is given
+			    // back before the loop decrements it, so the same bot is retried on the next cell.
 			    if (!Cells[BotIndex].SpawnBot(BotSpawningInfo.Prefab, out var NewBot))
 			    {
+				    JCpt++;
 				    Cells.RemoveAt(BotIndex);
 				    if (Cells.Count == 0)
 					    break;
@@ -664,8 +665,8 @@ public class MapCellAreaController : MonoBehaviour
 
 	    SpawnedBot = Instantiate(BotPrefab.gameObject, SelectedLocation.position, Quaternion.Euler(0, UnityEngine.Random.Range(0f, 360f), 0)).GetComponent<BotController>();
 	    // Ids are static and so keep counting across all cells and scenes; the spaces of the 000
-	    // 000 000 group format are then swapped for colons.
-	    SpawnedBot.name = string.Format("R{0:000 000 000}/{1}", ++s_LastBotId, BotPrefab.name).Replace(' ',':');
+	    // 000 000 group format are swapped for colons, leaving the prefab name as it is.
+	    SpawnedBot.name = string.Format("R{0}/{1}", (++s_LastBotId).ToString("000 000 000").Replace(' ',':'), BotPrefab.name);
 		return true;
     }
 }

@@ -261,9 +261,9 @@ public class BotController : MonoBehaviour
 	// It's bad but works.
 	private bool IsEntityInFOV(EntityController Entity)
 	{
-		return Entity != null && IsTargetInFOV(Entity.transform.position + Vector3.up * (Entity.CharacterController.CMC.height * .5f), Entity.CharacterController.CMC.radius);
+		return Entity != null && IsTargetInFOV(Entity.transform.position + Vector3.up * (Entity.CharacterController.CMC.height * .5f), Entity.CharacterController.CMC.radius, Entity.transform);
 	}
-	private bool IsTargetInFOV(Vector3 Target, float TargetRadius = 0f)
+	private bool IsTargetInFOV(Vector3 Target, float TargetRadius = 0f, Transform TargetTransform = null)
 	{
 		Vector3 DeltaPosition = Target - FovSource.position;
 		float Distance = DeltaPosition.magnitude;
@@ -302,9 +302,9 @@ public class BotController : MonoBehaviour
 		for (int _ = 0; _ < TargetPoints.Length; _++)
 		{
 			Vector3 TargetDeltaPosition = TargetPoints[_] - WatcherPosition;
-			// Any collider hit before the point blocks the view, including colliders on the target
-			// itself.
-			if (!Physics.Raycast(WatcherPosition, TargetDeltaPosition.normalized, out Hit, TargetDeltaPosition.magnitude))
+			// Any collider hit before the point blocks the view, except the target's own collider,
+			// which the points lie on or in.
+			if (!Physics.Raycast(WatcherPosition, TargetDeltaPosition.normalized, out Hit, TargetDeltaPosition.magnitude) || Hit.transform == TargetTransform)
 			{
 				Result = true;
 				break;
@@ -368,6 +368,9 @@ public class BotController : MonoBehaviour
 			}
 		}
 		Entity.CharacterController.ForwardThrottle = 0f;
+		// The spot where the move ended becomes the last known one, so a Suspect state that
+		// follows scans there, as Calm intends.
+		m_LastKnownPositionOfLastTarget = transform.position;
 
 		if (UncompleteMove && CurrentState == AlertState.Calm)
 			StartCoroutine(TurnOnce((Random.value < .5f ? -1f : 1f) * Random.Range(m_Provider.TurnOnceMinimumAngle, m_Provider.TurnOnceMaximumAngle)));
@@ -491,13 +494,13 @@ public class BotController : MonoBehaviour
 					else if (Item != null)
 					{
 						// Skills out of range are keyed by how far out of range they are, so the
-						// first entry needs the least movement. SortedList throws on a duplicate
-						// key, which two equal gaps would produce.
+						// first entry needs the least movement. Two equal gaps need the same
+						// movement, so the later skill takes the key over.
 						float Distance = (PlayerEntity.transform.position - (Item as Base_SkillController).transform.position).magnitude;
 						if (Distance < Item.MinimumDistanceToHit)
-							OrderSkills.Add(Item.MinimumDistanceToHit - Distance, Item);
+							OrderSkills[Item.MinimumDistanceToHit - Distance] = Item;
 						else if (Distance > Item.MaximumDistanceToHit)
-							OrderSkills.Add(Distance - Item.MaximumDistanceToHit, Item);
+							OrderSkills[Distance - Item.MaximumDistanceToHit] = Item;
 					}
 				}
 

@@ -151,6 +151,8 @@ public class PlayerController : MonoBehaviour
             // Leaving the control of the default player character, that is disappearing (to reappear on the next level, after having destroyed the current level)
             Destroy(m_ControlledEntity.gameObject);
             m_ControlledEntity = null;
+            // A hack in progress ends with its hacker, since Update no longer runs the hack checks
+            m_HackableBot = null;
             // Boost is emptied so the HUD reads 0 % after death.
             m_SpeedBoostCharge = 0f;
             // Firing the event of boost change 0 => back to empty

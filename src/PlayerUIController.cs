@@ -149,7 +149,7 @@ public class PlayerUIController : MonoBehaviour
 
     /// <summary>
     /// Subscriptions wait until a player exists and controls an entity, so the first
-    /// OnPlayerSpawned has already fired and this HUD misses it.
+    /// OnPlayerSpawned has already fired; its handler is then run once for it.
     /// </summary>
     private IEnumerator InitializeOnceReady()
     {
@@ -163,7 +163,7 @@ public class PlayerUIController : MonoBehaviour
         EntityController.OnHealthChanged += (Entity) =>
             { if ((PlayerController.Instance != null) && (Entity == PlayerController.Instance.ControlledEntity)) UpdatePlayerHealth(Entity); };
 
-        PlayerController.OnPlayerSpawned += (Player) =>
+        PlayerController.OnEventMethod UpdatePlayerPanel = (Player) =>
         {
             ResetPlayerPanel();
             if ((Player.ControlledEntity != null) && !Player.ControlledEntity.IsDefaultPlayerCharacter)
@@ -182,6 +182,8 @@ public class PlayerUIController : MonoBehaviour
             UpdatePlayerHealth(Player.ControlledEntity);
             UpdateControlTime(Player.RemaingEntityControlTime);
         };
+        PlayerController.OnPlayerSpawned += UpdatePlayerPanel;
+        UpdatePlayerPanel(PlayerController.Instance);
 
         PlayerController.OnBoostChargeChanged += (Player, BoostValue) =>
             UpdateBoostCharge(BoostValue);

@@ -102,6 +102,26 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void ABotWithTwoGunsOfEqualRangeStillComesInRange()
+	{
+		var BotEntity = Assets.BotPrefab.GetComponent<EntityController>();
+		EntityController.SkillSlot[] Slots = BotEntity._SkillSlots;
+		BotEntity._SkillSlots = new[] { Slots[0], Slots[0] };
+		try
+		{
+			Play(NewLevel(1, new Vector3(0f, 0f, 20f)));
+			BotController Bot = Bots.Single();
+			Assert.Equal(2, Bot.Entity.Skills.Count());
+			PlaceAt(Player, Bot.transform.position + Bot.transform.forward * 7.5f);
+			Assert.True(RunUntil(() => Player.Health < 100f, 10f));
+		}
+		finally
+		{
+			BotEntity._SkillSlots = Slots;
+		}
+	}
+
+	[Fact]
 	public void DamageRegenerationHealthScalingAndDeath()
 	{
 		Play(NewLevel(1, new Vector3(0f, 0f, 20f)));

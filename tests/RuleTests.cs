@@ -50,11 +50,15 @@ public class RuleTests : GameTest
 		Assert.False(Completed);
 		Motion.SetForwardThrottleToFlee(Position + Right * 10f);
 		Assert.Equal(1f, Motion.ForwardThrottle);
-		Assert.Equal(1f, Mathf.Abs(Motion.TurnThrottle));
+		Assert.Equal(-1f, Motion.TurnThrottle);
+		Motion.SetForwardThrottleToFlee(Position - Forward * 10f);
+		Assert.Equal(0f, Motion.TurnThrottle);
+		Motion.SetTurnThrottleToLookAt(Position - Quaternion.AngleAxis(1.2f, Vector3.up) * Forward * 10f, true);
+		Assert.Equal(.5f, Motion.TurnThrottle, .001f);
 	}
 
 	[Fact]
-	public void BotsSeeWithinTheirDistanceAndAnglesWidenedByTheTargetRadius()
+	public void BotsSeeWithinTheirDistanceAndAnglesWidenedByTheTargetRadiusUnlessSomethingStandsBetween()
 	{
 		Play(NewPair(), true);
 		BotController Near = Bots[0], Far = Bots[1];
@@ -75,6 +79,10 @@ public class RuleTests : GameTest
 		AssertSeen(Near, InView(Near, 180f, 3f), false);
 		AssertSeen(Near, InView(Near, 56f, 4f), false);
 		AssertSeen(Near, InView(Near, 0f, 3f, 5f), false);
+		var Blocker = new GameObject("Blocker").AddComponent<CharacterController>();
+		PlaceAt(Blocker, InView(Near, 0f, 2f));
+		AssertSeen(Near, InView(Near, 0f, 5f), false);
+		Object.Destroy(Blocker.gameObject);
 		AssertSeen(Near, InView(Near, 50f, 4f), true);
 		AssertSeen(Far, InView(Far, 0f, 8.4f), true);
 	}
@@ -116,5 +124,13 @@ public class RuleTests : GameTest
 		};
 		Assert.Equal("Spawned", Level.SpawnMapArea("Spawned").name);
 		Assert.Equal(Locations.OrderBy(Location => Location.z).ThenBy(Location => Location.x), Bots.Select(Bot => Bot.transform.position).OrderBy(Location => Location.z).ThenBy(Location => Location.x));
+
+		// The second type finds the first cell taken by the first type and tries the next cell.
+		Level._SpawnableAreas = new[] { Assets.NewMapAreaPrefab("Single Cells", new[] { Locations[0] }, new[] { Locations[1] }, new[] { Locations[2] }) };
+		Level._SpawnableBots = new[] { Info, Info };
+		Level._SpawnableBots[0].MinimumCount = Level._SpawnableBots[0].MaximumCount = 1;
+		Level._SpawnableBots[1].MinimumCount = Level._SpawnableBots[1].MaximumCount = 2;
+		Level.SpawnMapArea();
+		Assert.Equal(6, Bots.Length);
 	}
 }

@@ -25,6 +25,7 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 A, Vector3 B) => new Vector3(A.x + B.x, A.y + B.y, A.z + B.z);
         public static Vector3 operator -(Vector3 A, Vector3 B) => new Vector3(A.x - B.x, A.y - B.y, A.z - B.z);
+        public static Vector3 operator -(Vector3 A) => new Vector3(-A.x, -A.y, -A.z);
         public static Vector3 operator *(Vector3 A, float D) => new Vector3(A.x * D, A.y * D, A.z * D);
         public static Vector3 operator *(float D, Vector3 A) => A * D;
         public static Vector3 operator /(Vector3 A, float D) => new Vector3(A.x / D, A.y / D, A.z / D);

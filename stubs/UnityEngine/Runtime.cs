@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: time, input, physics, logging, resources, the application, the
-// components the scripts use and the attributes they carry. The world holds no colliders and its
-// floor is flat at y = 0; nothing is rendered.
+// components the scripts use and the attributes they carry. The only colliders are the upright
+// capsules of the CharacterControllers, the floor is flat at y = 0, and nothing is rendered.
 using System;
 using System.Collections.Generic;
 
@@ -50,18 +50,51 @@ namespace UnityEngine
         public static Vector3 gravity => new Vector3(0f, -9.81f, 0f);
 
         /// <summary>
-        /// The stand-in world holds no colliders, so no ray hits anything.
+        /// Rays hit the CharacterControllers' capsules, the nearest first; as in the engine, a
+        /// capsule around the origin is not hit. The gap to a capsule falls, then rises along the
+        /// ray, so the nearest point is searched first and the entry before it after.
         /// </summary>
         public static bool Raycast(Vector3 Origin, Vector3 Direction, out RaycastHit HitInfo, float MaxDistance)
         {
             HitInfo = default(RaycastHit);
-            return false;
+            float Nearest = float.PositiveInfinity;
+            foreach (GameObject Root in EngineLoop.s_Roots.ToArray())
+                foreach (CharacterController Capsule in Root.GetComponentsInChildren<CharacterController>())
+                {
+                    float Near = 0f, Far = MaxDistance;
+                    for (int Step = 0; Step < 60; Step++)
+                    {
+                        float A = Near + (Far - Near) / 3f, B = Far - (Far - Near) / 3f;
+                        if (Capsule.Gap(Origin + Direction * A) < Capsule.Gap(Origin + Direction * B))
+                            Far = B;
+                        else
+                            Near = A;
+                    }
+                    if (Capsule.Gap(Origin) <= 0f || Capsule.Gap(Origin + Direction * Near) > 0f)
+                        continue;
+
+                    float Outside = 0f, Inside = Near;
+                    for (int Step = 0; Step < 60; Step++)
+                    {
+                        float Middle = (Outside + Inside) * .5f;
+                        if (Capsule.Gap(Origin + Direction * Middle) > 0f)
+                            Outside = Middle;
+                        else
+                            Inside = Middle;
+                    }
+                    if (Inside < Nearest)
+                    {
+                        Nearest = Inside;
+                        HitInfo.transform = Capsule.transform;
+                    }
+                }
+            return HitInfo.transform != null;
         }
     }
 
     public struct RaycastHit
     {
-        public Transform transform => null;
+        public Transform transform { get; internal set; }
     }
 
     public static class Debug
@@ -122,6 +155,17 @@ namespace UnityEngine
             if (Position.y < 0f)
                 Position.y = 0f;
             transform.position = Position;
+        }
+
+        /// <summary>
+        /// How far a point lies outside the upright capsule, which stands on the transform's
+        /// position.
+        /// </summary>
+        internal float Gap(Vector3 Point)
+        {
+            Vector3 Base = transform.position;
+            Vector3 Axis = new Vector3(Base.x, Mathf.Clamp(Point.y, Base.y + radius, Base.y + Mathf.Max(radius, height - radius)), Base.z);
+            return (Point - Axis).magnitude - radius;
         }
     }
 
