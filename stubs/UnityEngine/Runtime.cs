@@ -61,6 +61,9 @@ namespace UnityEngine
             foreach (GameObject Root in EngineLoop.s_Roots.ToArray())
                 foreach (CharacterController Capsule in Root.GetComponentsInChildren<CharacterController>())
                 {
+                    if (Capsule.Gap(Origin) <= 0f)
+                        continue;
+
                     float Near = 0f, Far = MaxDistance;
                     for (int Step = 0; Step < 60; Step++)
                     {
@@ -70,7 +73,7 @@ namespace UnityEngine
                         else
                             Near = A;
                     }
-                    if (Capsule.Gap(Origin) <= 0f || Capsule.Gap(Origin + Direction * Near) > 0f)
+                    if (Capsule.Gap(Origin + Direction * Near) > 0f)
                         continue;
 
                     float Outside = 0f, Inside = Near;
