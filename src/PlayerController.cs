@@ -88,7 +88,7 @@ public class PlayerController : MonoBehaviour
     /// default character is controlled. Example: a duration of 12 s started 4.5 s ago gives 7.5;
     /// once past the duration it is clamped to 0 and never goes negative.
     /// </summary>
-    public float RemaingEntityControlTime { get { return ((m_ControlledEntity != null) && !m_ControlledEntity.IsDefaultPlayerCharacter) ? Mathf.Max(0f, m_BotControlDuration - (Time.time - m_BotControlStartTime)) : float.NaN; } }
+    public float RemainingEntityControlTime { get { return ((m_ControlledEntity != null) && !m_ControlledEntity.IsDefaultPlayerCharacter) ? Mathf.Max(0f, m_BotControlDuration - (Time.time - m_BotControlStartTime)) : float.NaN; } }
 
     /// <summary>
     /// Replaces the current entity in place when there is one; otherwise spawns at the origin with
@@ -109,7 +109,7 @@ public class PlayerController : MonoBehaviour
         if ((m_ControlledEntity != null) && m_ControlledEntity.IsDefaultPlayerCharacter) return;
         m_ControlledEntity = Instantiate(_DefaultPlayerCharacterPrefab.gameObject, Position, Quaternion.Euler(0f, AzimuthAngle, 0f)).GetComponent<EntityController>();
         m_BotControlStartTime = Time.time;
-        // NaN duration marks the default character as untimed, so RemaingEntityControlTime returns
+        // NaN duration marks the default character as untimed, so RemainingEntityControlTime returns
         // NaN for it.
         m_BotControlDuration = float.NaN;
         // Firing the event of spawned player
@@ -237,7 +237,7 @@ public class PlayerController : MonoBehaviour
         while (ControlledEntity == m_ControlledEntity)
         {
             // Stop control if bot control duration over
-            float RemainingTime = RemaingEntityControlTime;
+            float RemainingTime = RemainingEntityControlTime;
             // For the default character the remaining time is NaN, and NaN == 0 is false, so the
             // loop only ends when the entity changes.
             if (RemainingTime == 0f) break;
@@ -246,7 +246,7 @@ public class PlayerController : MonoBehaviour
             yield return null;
         }
         // Exiting control if control hasn't yet been exited before => On Bot duration over, Not On Control exited or taken over, to avoid visual issue
-        if ((ControlledEntity == m_ControlledEntity) && (RemaingEntityControlTime == 0f)) LostEntityControl();
+        if ((ControlledEntity == m_ControlledEntity) && (RemainingEntityControlTime == 0f)) LostEntityControl();
     }
 
     private void Awake()

@@ -180,7 +180,7 @@ public class PlayerUIController : MonoBehaviour
                 }
             }
             UpdatePlayerHealth(Player.ControlledEntity);
-            UpdateControlTime(Player.RemaingEntityControlTime);
+            UpdateControlTime(Player.RemainingEntityControlTime);
         };
         PlayerController.OnPlayerSpawned += UpdatePlayerPanel;
         UpdatePlayerPanel(PlayerController.Instance);

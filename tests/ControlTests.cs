@@ -56,7 +56,7 @@ public class ControlTests : GameTest
 	public void ControlEndsWhenTheTimeRunsOutOrTheBotDies()
 	{
 		Play(NewPair(), true);
-		Assert.True(float.IsNaN(PlayerController.Instance.RemaingEntityControlTime));
+		Assert.True(float.IsNaN(PlayerController.Instance.RemainingEntityControlTime));
 		float Shortest = float.MaxValue;
 		PlayerController.OnEntityControlProgress += (Player, Entity, RemainingTime) => Shortest = Mathf.Min(Shortest, RemainingTime);
 
@@ -68,7 +68,7 @@ public class ControlTests : GameTest
 			Assert.Equal(Position, Player.transform.position);
 			Assert.Equal(Heading, Player.transform.eulerAngles.y, .01f);
 			Assert.Equal("none", TextOf("Control Value"));
-			Assert.True(float.IsNaN(PlayerController.Instance.RemaingEntityControlTime));
+			Assert.True(float.IsNaN(PlayerController.Instance.RemainingEntityControlTime));
 		}
 
 		EntityController Entity = First.Entity;
