@@ -54,7 +54,7 @@ public abstract class Base_SkillController : MonoBehaviour, ISkillController
 
     public float MinimumDistanceToHit
     {
-        get { return _Parameters.MinimumDistanceToHitt; }
+        get { return _Parameters.MinimumDistanceToHit; }
     }
     public float MaximumDistanceToHit
     {

@@ -17,7 +17,7 @@ public class WeaponParameters : ScriptableObject
     /// </summary>
     [Range(0, 1000)]
     public float _MinimumDistanceToHit;
-    public float MinimumDistanceToHitt => _MinimumDistanceToHit;
+    public float MinimumDistanceToHit => _MinimumDistanceToHit;
 
     [Range(0, 1000)]
     public float _MaximumDistanceToHit;
