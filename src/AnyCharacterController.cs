@@ -184,8 +184,8 @@ public class AnyCharacterController : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the ForwardThrottle  to give a motion towards TargetPosition.
-    /// Also uses SetTurnThrottleToLook to set the TurnThrottle.
+    /// Sets the ForwardThrottle to give a motion towards TargetPosition.
+    /// Also uses SetTurnThrottleToLookAt to set the TurnThrottle.
     /// </summary>
     /// <returns>True on success.</returns>
     /// <param name="TargetPosition">Target position in world space.</param>
@@ -210,11 +210,11 @@ public class AnyCharacterController : MonoBehaviour
         float DistanceToTargetPosition = TargetPositionWithoutY.magnitude;
         if (DistanceToTargetPosition > DistanceThreshold)
         {
-            float LookingTimeNeeded = MaximumSpeed * Time.deltaTime;
+            float RequiredDistancePerFrame = MaximumSpeed * Time.deltaTime;
             // As with turning, this is the distance left over one frame's distance at maximum
             // speed. With 5 units per second and 0.02 s per frame, 0.05 units left gives 0.5, and
             // any distance over 0.2 clamps to the cap of 2.
-            ForwardThrottle = (DistanceToTargetPosition - 0f) / (LookingTimeNeeded - 0f);
+            ForwardThrottle = DistanceToTargetPosition / RequiredDistancePerFrame;
         }
         else
             ForwardThrottle = 0f;
