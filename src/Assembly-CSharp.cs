@@ -16,16 +16,16 @@ public class EntityController : MonoBehaviour
 	    {
 		    // Health scales speed linearly from half at 0% to full at 100%; at 50% health the
 		    // factor is 0.75.
-		    var m_WalkSpeedConstraint = Mathf.Lerp(.5f, 1, Entity.HealthPercent);
+		    var WalkSpeedConstraint = Mathf.Lerp(.5f, 1, Entity.HealthPercent);
 	        // Throttle in (0,1] scales walk speed; above 1 the excess blends walk into run, so 1.5
 	        // gives the midpoint of the two speeds.
 	        if (State.ForwardThrottle > 0)
 		        if (State.ForwardThrottle <= 1)
-			        return m_WalkSpeedConstraint * Entity._MotionParameters.WalkForwardSpeed * State.ForwardThrottle;
+			        return WalkSpeedConstraint * Entity._MotionParameters.WalkForwardSpeed * State.ForwardThrottle;
 		        else
-			        return m_WalkSpeedConstraint * Mathf.Lerp(Entity._MotionParameters.WalkForwardSpeed, Entity._MotionParameters.RunForwardSpeed, State.ForwardThrottle - 1);
+			        return WalkSpeedConstraint * Mathf.Lerp(Entity._MotionParameters.WalkForwardSpeed, Entity._MotionParameters.RunForwardSpeed, State.ForwardThrottle - 1);
 	        else
-		        return m_WalkSpeedConstraint * Entity._MotionParameters.WalkBackwardSpeed * State.ForwardThrottle;
+		        return WalkSpeedConstraint * Entity._MotionParameters.WalkBackwardSpeed * State.ForwardThrottle;
 	    }
 
 	    public float GetAngularSpeed(AnyCharacterController.MotionState State)
@@ -373,7 +373,7 @@ public class Global : MonoBehaviour
 
 public class HelpOnStartController : MonoBehaviour
 {
-	private UnityEngine.GameObject[] m_Pages;
+	private GameObject[] m_Pages;
 	private int m_CurrentPage;
 
     public void GotoNextPage()
@@ -586,9 +586,9 @@ public class MapAreaParameters : ScriptableObject
 		    var Index2 = UnityEngine.Random.Range(0, Cells.Count);
 		    if(Index1 != Index2)
 		    {
-			    var _Cell = Cells[Index1];
+			    var Cell = Cells[Index1];
 			    Cells[Index1] = Cells[Index2];
-			    Cells[Index2] = _Cell;
+			    Cells[Index2] = Cell;
 		    }
 	    }
 

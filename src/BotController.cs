@@ -204,7 +204,7 @@ public class BotController : MonoBehaviour
 	{
 		get { return m_Provider; }
 		// A null assignment falls back to the asset values rather than leaving the provider empty.
-		set { m_Provider = (value == null ? _Parameters : value) as IValuesProvider; }
+		set { m_Provider = value == null ? _Parameters : value; }
 	}
 
 	#endregion
@@ -299,9 +299,9 @@ public class BotController : MonoBehaviour
 		};
 		RaycastHit Hit;
 		bool Result = false;
-		for (int _ = 0; _ < TargetPoints.Length; _++)
+		for (int PointIndex = 0; PointIndex < TargetPoints.Length; PointIndex++)
 		{
-			Vector3 TargetDeltaPosition = TargetPoints[_] - WatcherPosition;
+			Vector3 TargetDeltaPosition = TargetPoints[PointIndex] - WatcherPosition;
 			// Any collider hit before the point blocks the view, except the target's own collider,
 			// which the points lie on or in.
 			if (!Physics.Raycast(WatcherPosition, TargetDeltaPosition.normalized, out Hit, TargetDeltaPosition.magnitude) || Hit.transform == TargetTransform)
@@ -446,7 +446,6 @@ public class BotController : MonoBehaviour
 				break;
 			}
 
-			EntityController PlayerEntity = PlayerController.Instance.ControlledEntity;
 			Entity.CharacterController.SetForwardThrottleToReach(m_LastKnownPositionOfLastTarget, DistanceThreshold);
 			Vector3 CurrentPosition = transform.position;
 			yield return null;
